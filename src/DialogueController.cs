@@ -111,8 +111,8 @@ public class DialogueController : MonoBehaviour
         {
             string targetLine = line;
 
-            // A "***" line picks the no-documents or has-documents text split by '|' and ends the
-            // dialogue there, toggling the capsule collider by whether documents are held.
+            // A "***" line picks the no-documents or has-documents text split by '|', typed like
+            // any other line, toggling the capsule collider by whether documents are held.
             if (targetLine.Contains("***"))
             {
                 if (SaveData.GetInt("HaveDocs", 0) == 0)
@@ -125,7 +125,6 @@ public class DialogueController : MonoBehaviour
                     GetComponent<CapsuleCollider2D>().enabled = false;
                     targetLine = targetLine.Substring(3, targetLine.Length - 3).Split("|")[1];
                 }
-                yield break;
             }
             
             if (targetLine == "$$$")

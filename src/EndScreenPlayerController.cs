@@ -98,6 +98,7 @@ public class EndScreenPlayerController : MonoBehaviour
         if (other.gameObject.CompareTag("HolyFlower"))
         {
             FadeOut.SetActive(true);
+            Singleton<SelectSaveManager>.Instance.SetInt("GameCompleted", 1);
             StartCoroutine(EndGameCor());
         }
     }

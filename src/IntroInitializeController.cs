@@ -99,4 +99,6 @@ public class IntroInitializeController : MonoBehaviour {
     public void Quit () => Application.Quit();
 
     public void ContinueOffline () => Singleton<SceneController>.Instance.ActiveScene = "Menu";
+
+    public void ShowLeaderboardError () => LeaderboardErrorInitialize.SetActive(true);
 }

@@ -151,15 +151,15 @@ public class InventoryController : MonoBehaviour {
         case 0:
             coins = coins + count;
             soundsController.SpawnNewSound(sound: 10, randomLightPitch: 1.1f, randomHighPitch: 1.15f);
-            // Checks for exactly 100, so a multi-coin pickup that jumps past 100 does not complete
-            // this.
-            if (coins == 100) {
+            // Reaching 100 or more completes it, so a multi-coin gain past 100 counts too.
+            if (coins >= 100) {
                 AchievementCollect.Instance.CompleteAchievementAsync(7);
             }
             
             coinsText.gameObject.SetActive(true);
             coinsText.text = coins.ToString();
             coinsImage.SetActive(true);
+            coinsZeroImage.SetActive(false);
             break;
         case 1:
             keys = keys + count;
@@ -167,6 +167,7 @@ public class InventoryController : MonoBehaviour {
             keysText.text = keys.ToString();
             keysText.gameObject.SetActive(true);
             keysImage.SetActive(true);
+            keysZeroImage.SetActive(false);
             break;
         case 2:
             potions = potions + count;
@@ -174,6 +175,7 @@ public class InventoryController : MonoBehaviour {
             potionsText.gameObject.SetActive(true);
             potionsText.text = potions.ToString();
             potionsImage.SetActive(true);
+            potionsZeroImage.SetActive(false);
             break;
         }
         SaveData.SetString("Inventory", $"{coins}|{keys}|{potions}");
@@ -195,6 +197,7 @@ public class InventoryController : MonoBehaviour {
                     coinsText.gameObject.SetActive(false);
                     coinsZeroImage.SetActive(true);
                 }
+                SaveData.SetString("Inventory", $"{coins}|{keys}|{potions}");
                     return true;
             }
             return false;
@@ -207,6 +210,7 @@ public class InventoryController : MonoBehaviour {
                     keysText.gameObject.SetActive(false);
                     keysZeroImage.SetActive(true);
                 }
+                SaveData.SetString("Inventory", $"{coins}|{keys}|{potions}");
                 return true;
             }
             return false;
@@ -219,6 +223,7 @@ public class InventoryController : MonoBehaviour {
                     potionsText.gameObject.SetActive(false);
                     potionsZeroImage.SetActive(true);
                 }
+                SaveData.SetString("Inventory", $"{coins}|{keys}|{potions}");
                 return true;
             }
             return false;

@@ -99,9 +99,8 @@ public class MusicController : Singleton<MusicController>
     }
     private IEnumerator UpdateTrackTypeAfter(float delay, int newMusicType)
     {
-        // Always waits 1s, so the delay argument has no effect and the fade-out length stays
-        // matched.
-        yield return new WaitForSeconds(1);
+        // NewTrack passes 1s, the length of the fade-out that Update runs meanwhile.
+        yield return new WaitForSeconds(delay);
         UpdateTrackType(newMusicType);
         NewMusicCoroutine = null;
     }

@@ -10,7 +10,7 @@ public class Singleton<T> : MonoBehaviour where T : Component {
                 if (instance == null) {
                     GameObject singleton = new();
                     singleton.name = typeof(T).Name;
-                    instance = singleton.GetComponent<T>();
+                    instance = singleton.AddComponent<T>();
                 }
             }
 
