@@ -54,6 +54,11 @@ public abstract class Harness
 
     protected static string Scene => SceneManager.GetActiveScene().name;
 
+    /// <summary>
+    /// A string saved in slot 0.
+    /// </summary>
+    protected static string Save(string key) => PlayerPrefs.GetString("Slot0" + key);
+
     protected static bool Shown(string name) => Commands.Find(name) != null;
 
     protected static string Text(string name) => Commands.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;

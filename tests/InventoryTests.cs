@@ -4,8 +4,6 @@ using Xunit;
 
 public class InventoryTests : Harness
 {
-    private static string Save(string key) => PlayerPrefs.GetString("Slot0" + key);
-
     private static Button Deal => Commands.Find("DealButton").GetComponent<Button>();
 
     /// <summary>

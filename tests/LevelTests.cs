@@ -4,8 +4,6 @@ using Xunit;
 
 public class LevelTests : Harness
 {
-    private static string Save(string key) => PlayerPrefs.GetString("Slot0" + key);
-
     private static Transform Find(string name) => Commands.Find(name).transform;
 
     private static string Music => Singleton<MusicController>.Instance.GetComponent<AudioSource>().clip.name;
