@@ -55,8 +55,9 @@ public static class Commands
         Engine.SceneObjects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
     /// <summary>
-    /// The stand-in for the screen: each active object of the open scene with its position and
-    /// any text or slider value.
+    /// The stand-in for the screen: each active object of the open scene with its position, a
+    /// scale other than 1, its Animator's true bools and any text or slider value; then the music
+    /// playing.
     /// </summary>
     public static string Look()
     {
@@ -65,12 +66,18 @@ public static class Commands
         {
             var p = o.transform.position;
             text.Append(FormattableString.Invariant($"{o.name} ({p.x:0.##}, {p.y:0.##})"));
+            if (o.transform.localScale.x != 1) text.Append(FormattableString.Invariant($" x{o.transform.localScale.x:0.##}"));
+            var animator = o.GetComponent<Animator>();
+            if (animator != null && animator.TrueBools.Any()) text.Append(" " + string.Join(" ", animator.TrueBools));
             var label = o.GetComponent<TextMeshProUGUI>();
             var slider = o.GetComponent<Slider>();
             if (label != null) text.Append($" \"{label.text}\"");
             else if (slider != null) text.Append(FormattableString.Invariant($" {slider.value:0.##}"));
             text.AppendLine();
         }
+        var music = UnityEngine.Object.FindFirstObjectByType<MusicController>()?.GetComponent<AudioSource>();
+        if (music != null && music.isPlaying)
+            text.AppendLine(FormattableString.Invariant($"Music \"{music.clip.name}\" volume {music.volume:0.##}"));
         return text.ToString();
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Unity.Services.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,9 +14,12 @@ public static class Program
 
     public static void Main(string[] args)
     {
-        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Platformer");
+        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+            Environment.SpecialFolderOption.Create), "Platformer");
         Directory.CreateDirectory(folder);
         PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.txt");
+        // PLATFORMER_OFFLINE=1 starts with the online services unreachable.
+        UnityServices.Reachable = Environment.GetEnvironmentVariable("PLATFORMER_OFFLINE") != "1";
         Start(args.Length > 0 ? args[0] : null);
 
         string line;

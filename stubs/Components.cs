@@ -14,6 +14,11 @@ namespace UnityEngine
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
         public void SetInteger(string name, int value) => parameters[name] = value;
         public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
+
+        /// <summary>
+        /// The host's side: the names of the bools that are true.
+        /// </summary>
+        public IEnumerable<string> TrueBools => parameters.Where(p => p.Value is true).Select(p => p.Key);
     }
 
     /// <summary>

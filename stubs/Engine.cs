@@ -53,6 +53,7 @@ namespace UnityEngine
             }
 
             Each("Update");
+            Each("LateUpdate");
 
             foreach (var co in coroutines.ToArray())
             {

@@ -113,6 +113,21 @@ namespace TMPro
 
 namespace Unity.Cinemachine
 {
+    /// <summary>
+    /// After each frame's updates, moves itself and the main camera to the Follow target's x and y.
+    /// </summary>
+    public class CinemachineCamera : MonoBehaviour
+    {
+        public Transform Follow;
+
+        private void LateUpdate()
+        {
+            if (Follow == null) return;
+            foreach (var t in new[] { transform, Camera.main?.transform })
+                if (t != null) t.position = new Vector3(Follow.position.x, Follow.position.y, t.position.z);
+        }
+    }
+
     public class CinemachineConfiner2D : MonoBehaviour
     {
         public Collider2D BoundingShape2D;

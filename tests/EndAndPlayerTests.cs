@@ -38,7 +38,7 @@ public class EndAndPlayerTests : Harness
         Assert.Equal(1, Playing(0));
         Engine.Seconds(0.5f);
         Assert.True(Shown("Highlighter"));
-        Assert.Equal(1.1, button.transform.localScale.x, 3);
+        Assert.Contains("About (0, 0) x1.1", Commands.Look());
         button.OnPointerExit(null);
         Engine.Seconds(0.5f);
         Assert.False(Shown("Highlighter"));

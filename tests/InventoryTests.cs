@@ -7,14 +7,15 @@ public class InventoryTests : Harness
     private static Button Deal => Commands.Find("DealButton").GetComponent<Button>();
 
     /// <summary>
-    /// Starts the Game with these coins saved and the NPC at its trade cluster, then talks to it.
+    /// Starts the Game with these coins saved and the NPC at its last cluster, then talks to it up
+    /// to the deal, which asks one coin.
     /// </summary>
     private static void Trade(string inventory)
     {
         Start();
         PlayerPrefs.SetString("Slot0Inventory", inventory);
         PlayerPrefs.SetInt("Slot0Dialogue_0", 2);
-        Do("click English", "click Play", "touch NPC", "wait 1", "key");
+        Do("click English", "click Play", "touch NPC", "wait 1", "key", "wait 1", "key");
     }
 
     [Fact]
@@ -97,25 +98,27 @@ public class InventoryTests : Harness
     [Fact]
     public void Trading_DealMadeDocumentsKept()
     {
-        Trade("6|0|0");
+        Trade("1|0|0");
         Assert.True(Deal.interactable);
         Do("click DealButton");
-        Assert.Equal("1", Text("CoinsText"));
+        Assert.True(Shown("CoinsZeroImage"));
         Assert.Equal(1, PlayerPrefs.GetInt("Slot0HaveDocs"));
         Assert.False(Deal.interactable);
+        Do("leave NPC", "touch NPC", "wait 1");
+        Assert.Equal("Your documents are in order.", Text("DialogueLine(Clone)"));
+        Assert.False(Commands.Find("NPC").GetComponent<CapsuleCollider2D>().enabled);
         Reload();
-        Assert.Equal("1", Text("CoinsText"));
+        Assert.True(Shown("CoinsZeroImage"));
     }
 
     [Fact]
     public void Trading_ShortStockDisabledAndRefused()
     {
-        Trade("3|0|0");
+        Trade("0|0|0");
         Assert.False(Deal.interactable);
         Do("click DealButton");
         Deal.onClick.Invoke();
-        Assert.Equal("3", Text("CoinsText"));
-        Assert.Equal("3|0|0", Save("Inventory"));
+        Assert.Equal("0|0|0", Save("Inventory"));
         Assert.Equal(0, PlayerPrefs.GetInt("Slot0HaveDocs"));
     }
 }

@@ -29,7 +29,7 @@ public class LevelTests : Harness
         Assert.Equal("NPCDialogue", Find("DialogueLine(Clone)").parent.name);
         Assert.True(Shown("DialogueCamera"));
         Do("wait 1", "key");
-        Assert.Equal("Hi.", Text("DialogueLine(Clone)"));
+        Assert.Contains("DialogueLine(Clone) (22, 4) \"Hi.\"", Commands.Look());
         Assert.Equal("DialogueCanvas", Find("DialogueLine(Clone)").parent.name);
         Do("wait 1", "key", "wait 2");
         Assert.Equal(1, PlayerPrefs.GetInt("Slot0Dialogue_0"));
@@ -40,6 +40,8 @@ public class LevelTests : Harness
         Assert.False(Shown("DialogueCamera"));
         Do("touch NPC", "wait 1", "key", "wait 2");
         Assert.Equal(2, PlayerPrefs.GetInt("Slot0Dialogue_0"));
+        Assert.Equal("You have no documents.", Text("DialogueLine(Clone)"));
+        Do("wait 1", "key");
         Assert.StartsWith("Want to", Text("DialogueLine(Clone)"));
         Do("wait 1", "key");
         Assert.True(Shown("DealButton"));
@@ -51,7 +53,7 @@ public class LevelTests : Harness
         StartGame();
         Assert.False(Opened);
         Do("click DoorLever");
-        Assert.True(Opened);
+        Assert.Contains("Door (50, 2) Opened", Commands.Look());
         Assert.True(Commands.Find("Door").GetComponent<BoxCollider2D>() == null);
         Assert.Equal("1", Save("OpenedDoors"));
     }
@@ -159,10 +161,12 @@ public class LevelTests : Harness
     public void Parallax_FollowsCameraByStrength()
     {
         StartGame();
-        Find("MainCamera").position = new Vector3(42, 2, 0);
-        Engine.Frame();
+        Do("press Move 1 0", "release Move");
+        var camera = Find("MainCamera").position;
+        Assert.True(camera.x > 30);
+        Assert.Equal(Find("Player").position.x, camera.x);
         var layer = Find("Parallax");
-        Assert.Equal(23, layer.position.x, 3);
+        Assert.Equal(22 * 0.95 + camera.x * 0.05, layer.position.x, 3);
         Assert.Equal(7.7, layer.position.y, 3);
         Assert.Equal(0.95, layer.localScale.x, 3);
     }

@@ -23,8 +23,7 @@ public class StartTests : Harness
         Assert.InRange(Commands.Find("InitializeSlider").GetComponent<Slider>().value, 0, 0.99f);
         Engine.Seconds(1);
         Assert.Equal("Menu", Scene);
-        Assert.True(music.isPlaying);
-        Assert.StartsWith("Menu", music.clip.name);
+        Assert.Matches("\nMusic \"Menu\\d\" volume \\d", Commands.Look());
     }
 
     [Fact]
