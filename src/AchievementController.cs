@@ -56,6 +56,13 @@ public class AchievementController : MonoBehaviour
                 if (!Application.isPlaying) break;
 
                 var scoresResponse = await LeaderboardsService.Instance.GetScoresAsync(leaderboardID);
+                // Entries come a page at a time, so the next pages are added until all are counted.
+                var page = scoresResponse;
+                while (page.Results.Count > 0 && scoresResponse.Results.Count < page.Total)
+                {
+                    page = await LeaderboardsService.Instance.GetScoresAsync(leaderboardID, new GetScoresOptions { Offset = scoresResponse.Results.Count });
+                    scoresResponse.Results.AddRange(page.Results);
+                }
 
                 var playerCount = scoresResponse.Results.Count;
                 // Stops here with no entries, which also keeps the percentage division below from
@@ -115,7 +122,17 @@ public class AchievementController : MonoBehaviour
                 await Task.Delay(30 * 1000);
                 if (!Application.isPlaying) break;
             }
-            catch { break; }
+            catch
+            {
+                // An error ends the refreshes and shows the panel again in place of the loading
+                // placeholder, unless the menu has closed meanwhile.
+                if (Panel != null)
+                {
+                    Panel.SetActive(true);
+                    LoadingPlaceholder.SetActive(false);
+                }
+                break;
+            }
         }
     }
 }

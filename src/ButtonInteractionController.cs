@@ -28,7 +28,7 @@ public class ButtonInteractionController : MonoBehaviour, IPointerEnterHandler, 
         highlighter?.SetActive(true);
         // Dividing by timeScale keeps the highlight animation at normal speed while game time is
         // slowed; a timeScale of 0 would make this infinite.
-        highlighterAnim.speed = 1 / Time.timeScale;
+        if (highlighterAnim != null) highlighterAnim.speed = 1 / Time.timeScale;
         highlighterAnim?.SetBool("Pressed", false);
     }
 
@@ -36,8 +36,8 @@ public class ButtonInteractionController : MonoBehaviour, IPointerEnterHandler, 
     {
         Singleton<SoundsController>.Instance.SpawnNewSound(1, true, rndPitchMin: 0.95f, rndPitchMax: 1.05f);
         highlighter?.SetActive(true);
-        highlighterAnim.speed = 1 / Time.timeScale;
-        highlighterAnim.SetBool("Pressed", true);
+        if (highlighterAnim != null) highlighterAnim.speed = 1 / Time.timeScale;
+        highlighterAnim?.SetBool("Pressed", true);
         StartCoroutine(HidehighlighterCor());
     }
 
@@ -51,7 +51,7 @@ public class ButtonInteractionController : MonoBehaviour, IPointerEnterHandler, 
     {
         isMouseOver = false;
         transform.localScale = new Vector3(1, 1, 1);
-        highlighterAnim.speed = 1 / Time.timeScale;
+        if (highlighterAnim != null) highlighterAnim.speed = 1 / Time.timeScale;
         highlighter?.SetActive(false);
     }
 

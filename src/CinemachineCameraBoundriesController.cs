@@ -42,8 +42,9 @@ public class CinemachineCameraBoundriesController : MonoBehaviour
     private System.Collections.IEnumerator WaitCor()
     {
         // Waits about a quarter second before swapping tilemaps and bounds, so music and the
-        // player's stage event go first.
+        // player's stage event go first; a second entry in that time finds the swap done.
         yield return new WaitForSeconds(0.255f);
+        if (cinemachineConfiner.BoundingShape2D == attachedBoudry) yield break;
         
         attachedBoudry.gameObject.GetComponent<ConfinerID>().AttachedTilemap.SetActive(true);
         // Must run before the confiner is reassigned, since it turns off the tilemap of the zone

@@ -23,6 +23,7 @@ public class DoorController : MonoBehaviour
         if (strArr.Length > doorID && strArr[doorID] == '1')
         {
             anim.SetBool("Opened", true);
+            Destroy(GetComponent<BoxCollider2D>());
             Destroy(this);
         }
     }

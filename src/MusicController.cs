@@ -22,9 +22,9 @@ public class MusicController : Singleton<MusicController>
         get { return targetMusicArrayID; }
         set
         {
-            // Out-of-range or unchanged values are ignored. A negative value would pass this check
-            // and fail later at indexing.
-            if (value < AudioClipArrays.Length && value != targetMusicArrayID)
+            // Out-of-range values, and unchanged ones while no change waits, are ignored. A negative
+            // value would pass this check and fail later at indexing.
+            if (value < AudioClipArrays.Length && (value != targetMusicArrayID || NewMusicCoroutine != null))
             {
                 NewTrack(value);
                 Debug.Log($"Changed music type: {value}. Waiting 1s for music to end...");

@@ -61,12 +61,18 @@ namespace Unity.Services.Leaderboards.Models
 
     public class LeaderboardScoresPage
     {
+        public int Total { get; internal set; }
         public List<LeaderboardEntry> Results { get; internal set; }
     }
 }
 
 namespace Unity.Services.Leaderboards
 {
+    public class GetScoresOptions
+    {
+        public int? Offset { get; set; }
+    }
+
     public class LeaderboardsService
     {
         public static LeaderboardsService Instance { get; } = new();
@@ -93,12 +99,18 @@ namespace Unity.Services.Leaderboards
             return new LeaderboardEntry { PlayerId = AuthenticationService.Instance.PlayerId, Score = score };
         }
 
-        public async Task<LeaderboardScoresPage> GetScoresAsync(string leaderboardId)
+        /// <summary>
+        /// One page of at most 10 entries, from Offset on.
+        /// </summary>
+        public async Task<LeaderboardScoresPage> GetScoresAsync(string leaderboardId, GetScoresOptions options = null)
         {
             await UnityServices.Request();
+            var board = Board(leaderboardId);
             return new LeaderboardScoresPage
             {
-                Results = Board(leaderboardId).Select(p => new LeaderboardEntry { PlayerId = p.Key, Score = p.Value }).ToList()
+                Total = board.Count,
+                Results = board.Skip(options?.Offset ?? 0).Take(10)
+                    .Select(p => new LeaderboardEntry { PlayerId = p.Key, Score = p.Value }).ToList()
             };
         }
     }

@@ -66,6 +66,7 @@ public class LevelTests : Harness
         Do("click DoorLever");
         Reload();
         Assert.True(Opened);
+        Assert.True(Commands.Find("Door").GetComponent<BoxCollider2D>() == null);
     }
 
     [Fact]
@@ -133,6 +134,7 @@ public class LevelTests : Harness
     {
         StartGame();
         Assert.StartsWith("Menu", Music);
+        Commands.Find("Zone1").SendMessage("OnTriggerEnter2D", Commands.Find("Player").GetComponent<Collider2D>());
         Do("touch Zone1");
         Assert.True(Shown("Tilemap1"));
         Assert.False(Shown("Tilemap0"));
@@ -140,6 +142,7 @@ public class LevelTests : Harness
             Commands.Find("CinemachineCamera").GetComponent<Unity.Cinemachine.CinemachineConfiner2D>().BoundingShape2D);
         Do("wait 1");
         Assert.StartsWith("Forest", Music);
+        Assert.Equal(new Vector3(1, 1, 1), Commands.Find("CinemachineCamera").GetComponent<Unity.Cinemachine.CinemachinePositionComposer>().Damping);
     }
 
     [Fact]

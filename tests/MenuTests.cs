@@ -1,4 +1,5 @@
 using Unity.Services.Authentication;
+using Unity.Services.Core;
 using Unity.Services.Leaderboards;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -128,12 +129,13 @@ public class MenuTests : Harness
     }
 
     [Fact]
-    public void AchievementsPanel_OwnAndShares()
+    public void AchievementsPanel_OwnSharesAllPagesShownOnError()
     {
         Start();
         var board = LeaderboardsService.Instance.Boards["achievements"];
         board[AuthenticationService.Instance.PlayerId] = 1;
         board["other"] = 11;
+        for (var i = 0; i < 10; i++) board["p" + i] = 1;
         Do("click English");
         SceneManager.LoadScene("Menu");
         Engine.Seconds(1);
@@ -141,8 +143,14 @@ public class MenuTests : Harness
         Assert.True(Shown("Achievement7Completed") && Shown("Achievement6Locked"));
         Assert.False(Shown("Achievement7Locked") || Shown("Achievement6Completed") || Shown("LoadingPlaceholder"));
         Assert.Equal("100% of players have this achievement", Text("Achievement7Percentage"));
-        Assert.Equal("50% of players have this achievement", Text("Achievement6Percentage"));
+        Assert.Equal("8% of players have this achievement", Text("Achievement6Percentage"));
         Assert.Equal("0% of players have this achievement", Text("Achievement0Percentage"));
+        UnityServices.Reachable = false;
+        SceneManager.LoadScene("Menu");
+        Engine.Seconds(1);
+        Do("click Achievements");
+        Assert.True(Shown("Panel"));
+        Assert.False(Shown("LoadingPlaceholder"));
     }
 
     [Fact]
