@@ -118,12 +118,12 @@ public class DialogueController : MonoBehaviour
                 if (SaveData.GetInt("HaveDocs", 0) == 0)
                 {
                     GetComponent<CapsuleCollider2D>().enabled = true;
-                    targetLine = targetLine.Substring(3, targetLine.Length - 3).Split("|")[0];
+                    targetLine = targetLine.Substring(3).Split("|")[0];
                 }
                 else
                 {
                     GetComponent<CapsuleCollider2D>().enabled = false;
-                    targetLine = targetLine.Substring(3, targetLine.Length - 3).Split("|")[1];
+                    targetLine = targetLine.Substring(3).Split("|")[1];
                 }
             }
             
@@ -149,24 +149,24 @@ public class DialogueController : MonoBehaviour
                 dialogueText = spawnedDialogueGameObject.GetComponent<TextMeshProUGUI>();
             }
             
-            for (var i = 0; i < targetLine.Substring(1, targetLine.Length - 1).Length; i++)
+            for (var i = 0; i < targetLine.Substring(1).Length; i++)
             {
-                char currentChar = targetLine.Substring(1, targetLine.Length - 1)[i];
+                char currentChar = targetLine.Substring(1)[i];
                 if (currentChar == '<')
                 {
                     // Rich-text tags are copied whole so they never appear half typed: closing
                     // tags as 8 characters, like "</color>", and opening color tags as 15, like
                     // "<color=#RRGGBB>".
-                    if (targetLine.Substring(1, targetLine.Length - 1)[i + 1] == '/')
+                    if (targetLine.Substring(1)[i + 1] == '/')
                     {
-                        dialogueText.text += targetLine.Substring(1, targetLine.Length - 1).Substring(i, i + 8 - i);
+                        dialogueText.text += targetLine.Substring(1).Substring(i, 8);
                         i += 7;
                         continue;
                     }
 
-                    if (targetLine.Substring(1, targetLine.Length - 1).Substring(i + 1, i + 6 - (i + 1)) == "color")
+                    if (targetLine.Substring(1).Substring(i + 1, 5) == "color")
                     {
-                        dialogueText.text += targetLine.Substring(1, targetLine.Length - 1).Substring(i, i + 15 - i);
+                        dialogueText.text += targetLine.Substring(1).Substring(i, 15);
                         i += 14;
                         continue;
                     }
