@@ -59,9 +59,9 @@ public class ButtonInteractionController : MonoBehaviour, IPointerEnterHandler, 
     {
         // Scale moves 0.5 per real second between 1 and 1.1, so a full grow or shrink takes 0.2
         // seconds, even when paused.
-        var lss = Mathf.Clamp(transform.localScale.x + Time.unscaledDeltaTime / 2 * (isMouseOver ? 1 : -1), 1, 1.1f);
+        var scale = Mathf.Clamp(transform.localScale.x + Time.unscaledDeltaTime / 2 * (isMouseOver ? 1 : -1), 1, 1.1f);
         
-        transform.localScale = new Vector3(lss, lss, lss);
+        transform.localScale = new Vector3(scale, scale, scale);
     }
 
     private System.Collections.IEnumerator HidehighlighterCor()

@@ -60,16 +60,16 @@ public class EndScreenPlayerController : MonoBehaviour
     
     private void HandleMovement()
     {
-        var moveInputX = inputHandler.MoveInput;
+        var moveInput = inputHandler.MoveInput;
         
         // Leftward input is dropped, so the player can only move right or coast.
-        moveInputX = new Vector2(Mathf.Max(0, moveInputX.x), moveInputX.y);
+        moveInput = new Vector2(Mathf.Max(0, moveInput.x), moveInput.y);
 
         // With no input, horizontal speed falls by inertia each physics step toward zero; the
         // default of 100 stops it in one step.
-        Vector2 targetVelocity = moveInputX.x == 0 ? 
+        Vector2 targetVelocity = moveInput.x == 0 ? 
             new Vector2(Mathf.Max(Mathf.Abs(rb.linearVelocityX) - inertia, 0) * Mathf.Sign(rb.linearVelocityX), rb.linearVelocityY) : 
-            new Vector2(moveInputX.x * accelerationSpeed * Time.fixedDeltaTime, 0) + rb.linearVelocity;
+            new Vector2(moveInput.x * accelerationSpeed * Time.fixedDeltaTime, 0) + rb.linearVelocity;
 
             targetVelocity = new Vector2(Mathf.Clamp(targetVelocity.x, -maxMovementSpeed, maxMovementSpeed),
                 Mathf.Clamp(targetVelocity.y, -maxYVelocity, maxYVelocity));

@@ -56,7 +56,7 @@ public class InventoryController : MonoBehaviour {
         // bindings on both events.
         inputHandler.InventoryCloseTriggered.AddListener(pauseController.Pause);
 
-        StartCoroutine(WaitUntilGameManagerInitialized());
+        StartCoroutine(WaitUntilSaveManagerInitialized());
     }
     private IEnumerator<object> WaitHintsContoller () {
         yield return new WaitUntil(() => HintsController.Instance != null);
@@ -66,7 +66,7 @@ public class InventoryController : MonoBehaviour {
     /// Instance is assigned only after the save data is read, so other scripts that wait on it see
     /// loaded counts.
     /// </summary>
-    private IEnumerator<object> WaitUntilGameManagerInitialized () {
+    private IEnumerator<object> WaitUntilSaveManagerInitialized () {
         yield return new WaitUntil(() => Singleton<SelectSaveManager>.Instance != null);
         SaveData = Singleton<SelectSaveManager>.Instance;
         // Flag string of five characters, with will 5 at index 0 and will 1 at index 4; a saved
@@ -243,7 +243,7 @@ public class InventoryController : MonoBehaviour {
         // The first will also shows hint 1, which stays until the inventory is first opened.
         if (collectedWills.Count == 1) {
             hintsController.ShowHint(1);
-            StartCoroutine(WaitFrameInput());
+            StartCoroutine(WaitInventoryOpened());
         }
         if (will != 3 && will != 1) hintsController.ShowHint(will + 1);
         player.HintCloser((Will) will);
@@ -252,7 +252,7 @@ public class InventoryController : MonoBehaviour {
     /// <summary>
     /// Polls until the inventory opens, then closes hint 1.
     /// </summary>
-    private IEnumerator<object> WaitFrameInput () {
+    private IEnumerator<object> WaitInventoryOpened () {
         yield return new WaitUntil(() => opened);
         hintsController.CloseHint(1);
     }

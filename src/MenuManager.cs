@@ -109,9 +109,9 @@ public class MenuManager : MonoBehaviour
             slots[i].gameCompletedIcon.SetActive(PlayerPrefs.GetInt(string.Format("Slot{0}GameCompleted", i), 0) == 1);
             // The string is read from the right, so "00011" lights icons 0 and 1. It needs at
             // least five characters.
-            string k = PlayerPrefs.GetString(string.Format("Slot{0}CollectedWills", i), "00000");
+            string wills = PlayerPrefs.GetString(string.Format("Slot{0}CollectedWills", i), "00000");
             for (int j = 0; j <= 4; j++)
-                slots[i].WillIcons[j].SetActive(k[4 - j] == '1');
+                slots[i].WillIcons[j].SetActive(wills[4 - j] == '1');
         }
 
         MasterVolumeSlider.value = PlayerPrefs.GetFloat("MasterVolume", 0.8f);

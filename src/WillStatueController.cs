@@ -63,11 +63,11 @@ public class WillStatueController : MonoBehaviour {
         // appears.
         GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerController>().canMove = false;
         Instantiate(collectWillParticles, transform.position + new Vector3(-0.135f, -3.945f), Quaternion.identity);
-        StartCoroutine(LightOff());
+        StartCoroutine(LightUp());
         StartCoroutine(ShowHint());
     }
 
-    private IEnumerator LightOff() {
+    private IEnumerator LightUp() {
         yield return new WaitForSeconds(0.5f);
         while (willLight.intensity < 10f) {
             // Brightens at 15 units per second up to 10, so from 0 it takes about two thirds of a
