@@ -34,9 +34,8 @@ public class DoorController : MonoBehaviour
         
         // Pads with '0' until doorID is a valid index, so door 3 on "1" gives "1000" before its
         // digit is set.
-        if (doorID >= OpenedDoorsString.Length)
-            for (var i = OpenedDoorsString.Length; doorID >= OpenedDoorsString.Length; i++)
-                OpenedDoorsString += "0";
+        while (doorID >= OpenedDoorsString.Length)
+            OpenedDoorsString += "0";
 
         OpenedDoorsString = OpenedDoorsString.Substring(0, doorID) + "1" + OpenedDoorsString.Substring(doorID+1, OpenedDoorsString.Length - doorID - 1);
         
